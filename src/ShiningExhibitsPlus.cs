@@ -9,27 +9,12 @@ using LBoL.Core;
 using LBoL.Core.Battle;
 using LBoL.Core.Battle.BattleActions;
 using LBoL.Core.Cards;
-using LBoL.Core.Randoms;
 using LBoL.Core.StatusEffects;
 using LBoL.Core.Units;
-using LBoL.EntityLib.Cards.Character.Marisa;
-using LBoL.EntityLib.Cards.Other.Enemy;
-using LBoL.EntityLib.Exhibits.Shining;
-using LBoL.EntityLib.Exhibits.Misc;
-using LBoL.EntityLib.Exhibits.Mythic;
-using LBoL.EntityLib.Exhibits.Common;
-using LBoL.EntityLib.StatusEffects.Basic;
-using LBoL.EntityLib.StatusEffects.Marisa;
-using LBoL.EntityLib.StatusEffects.Marisa.Collection;
-using LBoL.EntityLib.StatusEffects.Enemy;
-using LBoL.EntityLib.StatusEffects.Cirno;
-using LBoL.EntityLib.StatusEffects.Neutral.Black;
 using LBoLEntitySideloader;
 using LBoLEntitySideloader.Attributes;
-using LBoLEntitySideloader.CustomHandlers;
 using LBoLEntitySideloader.Entities;
 using LBoLEntitySideloader.Resource;
-using UnityEngine.Sprites;
 
 
 namespace ShiningExhibitsPlus {

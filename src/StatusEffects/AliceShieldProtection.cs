@@ -14,7 +14,6 @@ using LBoLEntitySideloader;
 using LBoLEntitySideloader.Attributes;
 using LBoLEntitySideloader.Entities;
 using LBoLEntitySideloader.Resource;
-using LBoL.EntityLib.StatusEffects.Neutral;
 
 
 namespace ShiningExhibitsPlus.StatusEffects

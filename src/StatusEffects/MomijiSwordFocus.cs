@@ -13,7 +13,6 @@ using LBoLEntitySideloader;
 using LBoLEntitySideloader.Attributes;
 using LBoLEntitySideloader.Entities;
 using LBoLEntitySideloader.Resource;
-using LBoL.EntityLib.Cards.Neutral.White;
 
 namespace ShiningExhibitsPlus.StatusEffects
 {
