@@ -36,6 +36,12 @@ public class AliceShieldTests : PluginTest {
         battle.EndPlayerTurn();
         battle.GainBlockShield(battle.Player, 1, 1);
         Assert.False(battle.Player.HasStatusEffect<AliceShieldProtection>());
+
+        battle.StartPlayerTurn();
+        battle.Damage(battle.Player, battle.AllAliveEnemies, 30);
+        battle = Run.EnterBattle(30);
+        battle.GainBlockShield(battle.Player, 1, 1);
+        Assert.False(battle.Player.HasStatusEffect<AliceShieldProtection>());
     }
 
     [Fact]

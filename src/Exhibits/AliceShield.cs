@@ -79,6 +79,7 @@ namespace ShiningExhibitsPlus.Exhibits
         protected override void OnLeaveBattle() {
             GainedBlock = false;
             GainedShield = false;
+            MyTurn = false;
         }
 
         private void OnTurnStarting(UnitEventArgs args) {
