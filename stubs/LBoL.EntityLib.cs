@@ -15,14 +15,12 @@ namespace LBoL.Presentation.Units {
     }
 
     public sealed class StatusWidget {
-        internal readonly List<StatusEffectWidget> widgets = [];
+        private readonly Dictionary<StatusEffect, StatusEffectWidget> widgets = [];
 
-        public StatusEffectWidget FindStatusEffect(StatusEffect effect) => widgets.Find(widget => widget.Effect == effect);
+        public StatusEffectWidget FindStatusEffect(StatusEffect effect) => widgets.TryGetValue(effect, out var widget) ? widget : null;
     }
 
-    public sealed class StatusEffectWidget(StatusEffect effect) {
-        public StatusEffect Effect => effect;
-
+    public sealed class StatusEffectWidget {
         /// <summary>Redraws the widget's level and duration; nothing is drawn here.</summary>
         public void TextRefresh() { }
     }

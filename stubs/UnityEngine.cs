@@ -25,8 +25,10 @@ namespace UnityEngine {
             target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(target, null);
     }
 
-    public sealed class GameObject(string name = "GameObject") : Object {
+    public sealed class GameObject : Object {
         internal readonly List<MonoBehaviour> components = [];
+
+        public GameObject(string name) => this.name = name;
 
         public T AddComponent<T>() where T : MonoBehaviour, new() {
             var component = new T { gameObject = this };
