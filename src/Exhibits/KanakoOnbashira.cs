@@ -56,7 +56,7 @@ namespace ShiningExhibitsPlus.Exhibits
             }
             // ColorCount counts distinct colours. For example, 1 red plus 1 blue triggers, but 3
             // red does not.
-            if (args.ConsumingMana.ColorCount < 2)
+            if (args.ConsumingMana.ColorCount < Value1)
             {
                 yield break;
             }
