@@ -69,7 +69,7 @@ namespace ShiningExhibitsPlus.Exhibits
         protected override void OnEnterBattle() {
             HandleBattleEvent(Owner.TurnStarting, this.OnTurnStarting);
             HandleBattleEvent(Owner.TurnEnded, this.OnTurnEnded);
-            ReactBattleEvent<BlockShieldEventArgs>(Owner.BlockShieldGained, new EventSequencedReactor<BlockShieldEventArgs>(this.OnBlockShieldGained));
+            ReactBattleEvent(Owner.BlockShieldGained, this.OnBlockShieldGained);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace ShiningExhibitsPlus.Exhibits
     {
         protected override void OnEnterBattle()
         {
-            ReactBattleEvent<UnitEventArgs>(Owner.TurnStarted, new EventSequencedReactor<UnitEventArgs>(this.OnTurnStarted));
+            ReactBattleEvent(Owner.TurnStarted, this.OnTurnStarted);
         }
 
         protected override void OnAdded(PlayerUnit player)

@@ -45,7 +45,7 @@ namespace ShiningExhibitsPlus.Exhibits
     {
         protected override void OnEnterBattle()
         {
-            ReactBattleEvent(Battle.CardUsed, new EventSequencedReactor<CardUsingEventArgs>(this.OnCardUsed));
+            ReactBattleEvent(Battle.CardUsed, this.OnCardUsed);
         }
 
         private IEnumerable<BattleAction> OnCardUsed(CardUsingEventArgs args)

@@ -43,7 +43,7 @@ namespace ShiningExhibitsPlus.Exhibits
     {
         protected override void OnEnterBattle()
         {
-            ReactBattleEvent<UnitEventArgs>(Owner.TurnStarted, new EventSequencedReactor<UnitEventArgs>(this.OnTurnStarted));
+            ReactBattleEvent(Owner.TurnStarted, this.OnTurnStarted);
         }
         
         private IEnumerable<BattleAction> OnTurnStarted(UnitEventArgs args)

@@ -47,8 +47,8 @@ namespace ShiningExhibitsPlus.StatusEffects
     {
         protected override void OnAdded(Unit unit)
         {
-            base.HandleOwnerEvent(unit.TurnStarting, new GameEventHandler<UnitEventArgs>(this.OnTurnStarting));
-            base.HandleOwnerEvent(unit.DamageReceiving, new GameEventHandler<DamageEventArgs>(this.OnDamageReceiving));
+            base.HandleOwnerEvent(unit.TurnStarting, this.OnTurnStarting);
+            base.HandleOwnerEvent(unit.DamageReceiving, this.OnDamageReceiving);
         }
 
         private void OnTurnStarting(UnitEventArgs args)

@@ -46,7 +46,7 @@ namespace ShiningExhibitsPlus.StatusEffects
         protected override void OnAdded(Unit unit)
         {
             // The handler goes through HandleOwnerEvent so it is bound to this effect's owner.
-            base.HandleOwnerEvent(unit.DamageReceiving, new GameEventHandler<DamageEventArgs>(this.OnDamageReceiving));
+            base.HandleOwnerEvent(unit.DamageReceiving, this.OnDamageReceiving);
         }
         
         private void OnDamageReceiving(DamageEventArgs args)
