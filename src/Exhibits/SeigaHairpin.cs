@@ -175,28 +175,28 @@ internal class BattleController_WeakVulnAutoDecrease_Patch {
 
     [HarmonyPatch(nameof(BattleController.RoundEndDecreaseDurations))]
     static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> instructions, System.Reflection.Emit.ILGenerator gen) {
-        var matcherA = new CodeMatch[] {
+        var autoDecreasingCheck = new CodeMatch[] {
             new(System.Reflection.Emit.OpCodes.Callvirt, AccessTools.PropertyGetter(typeof(StatusEffect), nameof(StatusEffect.IsAutoDecreasing))),
             new(System.Reflection.Emit.OpCodes.Brtrue),
         };
-        var matcherB = new CodeMatch[] {
+        var autoDecreasingSet = new CodeMatch[] {
             new(System.Reflection.Emit.OpCodes.Ldloc_2),
             new(System.Reflection.Emit.OpCodes.Ldc_I4_1),
             new(System.Reflection.Emit.OpCodes.Callvirt, AccessTools.PropertySetter(typeof(StatusEffect), nameof(StatusEffect.IsAutoDecreasing))),
             new(System.Reflection.Emit.OpCodes.Br),
         };
 
-        // The Br matched by matcherB supplies the label that the inserted branch jumps to.
+        // The Br matched by autoDecreasingSet supplies the label that the inserted branch jumps to.
         var m = new CodeMatcher(instructions, gen)
-            .MatchForward(true, matcherB);
-        var placeholder = m.Operand;
-        // This assumes local 2 holds the effect being processed, as matcherB's setter call on it
-        // shows. A gated effect then jumps past its round-end decrease.
-        m.Start().MatchForward(false, matcherA).Advance(matcherA.Length)
+            .MatchForward(true, autoDecreasingSet);
+        var skipLabel = m.Operand;
+        // This assumes local 2 holds the effect being processed, as autoDecreasingSet's setter call
+        // on it shows. A gated effect then jumps past its round-end decrease.
+        m.Start().MatchForward(false, autoDecreasingCheck).Advance(autoDecreasingCheck.Length)
             .Insert(
                 new CodeInstruction(System.Reflection.Emit.OpCodes.Ldloc_2),
                 new CodeInstruction(System.Reflection.Emit.OpCodes.Call, AccessTools.Method(typeof(BattleController_WeakVulnAutoDecrease_Patch), nameof(IsExhibitGated))),
-                new CodeInstruction(System.Reflection.Emit.OpCodes.Brtrue, placeholder));
+                new CodeInstruction(System.Reflection.Emit.OpCodes.Brtrue, skipLabel));
         return m.InstructionEnumeration();
     }
 }
