@@ -95,7 +95,7 @@ namespace ShiningExhibitsPlus.Exhibits
         }
         private IEnumerable<BattleAction> OnBlockShieldGained(BlockShieldEventArgs args) {
             // After triggering, any further gains this turn are ignored.
-            if (Active || !MyTurn) { yield break; };
+            if (Active || !MyTurn) { yield break; }
             // A single gain with both Block and Shield above zero sets both flags and triggers at
             // once.
             if (!GainedBlock && 0f < args.Block) {
